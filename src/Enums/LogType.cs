@@ -1,0 +1,9 @@
+namespace Client.Enums
+{
+    public enum LogType
+    {
+        Inforamtion,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Text.RegularExpressions;
+
+namespace Client.Legacy
+{
+	/// <summary>
+	/// Extends the default UpdateInfo.Firmware Class
+	/// </summary>
+	public class Firmware : BRADEDEX.UpdateInfo.Firmware
+	{
+		public bool FactoryReset { get; set; }
+		public double FactoryResetMinimumVersion { get; set; }
+		public double FactoryResetMaximumVersion { get; set; }
+
+        public static double String2Double(string Version)
+		{
+			if(string.IsNullOrEmpty(Version))
+				return 0;
+
+			try
+			{
+				int minor = 0;
+				Match matchFirmwareVersion = new Regex(@"(\d{1,2})\.(\d{1,2})(.?)").Match(Version); //Was changed to match D19's "1.1B" as well.
+
+				if (matchFirmwareVersion.Success)
+				{
+					int major = int.Parse(matchFirmwareVersion.Groups[1].Value);
+					minor = int.Parse(matchFirmwareVersion.Groups[2].Value);
+
+					return major + (minor / Math.Pow(10, matchFirmwareVersion.Groups[2].Value.Length));
+				}
+				else
+					throw new ArgumentException("Argument is not in the right format.", "version");
+			}
+			catch
+			{
+				return 0;
+			}
+        }
+	}
+}
