@@ -92,7 +92,7 @@ namespace Client.Business
             get
             {
                 String productName = Enum.GetName(typeof(DeviceType), _deviceInfoBefore.DeviceType);
-                String[] firmwareFile = Directory.GetFiles(Helper.GetFirmwareDir(productName.ToLower()), productName.ToUpper() + "*");
+                String[] firmwareFile = Directory.GetFiles(Helper.GetFirmwareDir(productName.ToUpper()), productName.ToUpper() + "*");
 
                 return (firmwareFile.Length > 0 ? firmwareFile[0] : String.Empty);
             }

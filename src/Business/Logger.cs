@@ -42,22 +42,22 @@ namespace Client.Business
             // clock.
             HttpLogging httpLogging = new HttpLogging("bradedex", "bradedex");
             httpLogging.send_start_log(
-                    application: "BRADEDEX M3 Download " + Client.Business.Helper.GetAppVersion(),
-                    product_name: GetProductNameBySerialnumber(deviceInfoBefore.Serialnumber, deviceInfoBefore),
-                    serial_number: deviceInfoBefore.Serialnumber,
-                    software_version_before: deviceInfoBefore.VersionComplete,
-                    software_version_after: newFirmwareVersion,
-                    hardware_version: deviceInfoBefore.HardwareVersion,
+                    client: "BRADEDEX M3 Download " + Client.Business.Helper.GetAppVersion(),
+                    product: GetProductNameBySerialnumber(deviceInfoBefore.Serialnumber, deviceInfoBefore),
+                    serialnumer: deviceInfoBefore.Serialnumber,
+                    old_firmware: deviceInfoBefore.VersionComplete,
+                    new_firmware: newFirmwareVersion,
+                    hardwareversion: deviceInfoBefore.HardwareVersion,
                     country: deviceInfoBefore.Country,
-                    distribution: "free",
-                    fancier_firstname: credentials.FancierFirstname,
-                    fancier_lastname: credentials.FancierLastname,
-                    fancier_street: credentials.Street,
-                    fancier_zip_code: credentials.Zipcode,
-                    fancier_city: credentials.City,
-                    fancier_email: credentials.Email,
-                    fancier_hz_name: credentials.ClubName,
-                    fancier_hz_number: credentials.ClubNumber
+                    type: "free",
+                    FancierFirstName: credentials.FancierFirstname,
+                    FancierSecondName: credentials.FancierLastname,
+                    Street: credentials.Street,
+                    ZIP: credentials.Zipcode,
+                    City: credentials.City,
+                    Email: credentials.Email,
+                    ClubName: credentials.ClubName,
+                    ClubNumber: credentials.ClubNumber
                 );
         }
 
@@ -69,22 +69,22 @@ namespace Client.Business
         {
             HttpLogging httpLogging = new HttpLogging("bradedex", "bradedex");
             httpLogging.send_finished_log(
-                    application: "BRADEDEX M3 Download " + Client.Business.Helper.GetAppVersion(),
-                    product_name: GetProductNameBySerialnumber(deviceInfoBefore.Serialnumber, deviceInfoBefore),
-                    serial_number: deviceInfoBefore.Serialnumber,
-                    software_version_before: deviceInfoBefore.VersionComplete,
-                    software_version_after: newFirmwareVersion,
-                    hardware_version: deviceInfoBefore.HardwareVersion,
+                    client: "BRADEDEX M3 Download " + Client.Business.Helper.GetAppVersion(),
+                    product: GetProductNameBySerialnumber(deviceInfoBefore.Serialnumber, deviceInfoBefore),
+                    serialnumer: deviceInfoBefore.Serialnumber,
+                    old_firmware: deviceInfoBefore.VersionComplete,
+                    new_firmware: newFirmwareVersion,
+                    hardwareversion: deviceInfoBefore.HardwareVersion,
                     country: deviceInfoBefore.Country,
-                    distribution: "free",
-                    fancier_firstname: credentials.FancierFirstname,
-                    fancier_lastname: credentials.FancierLastname,
-                    fancier_street: credentials.Street,
-                    fancier_zip_code: credentials.Zipcode,
-                    fancier_city: credentials.City,
-                    fancier_email: credentials.Email,
-                    fancier_hz_name: credentials.ClubName,
-                    fancier_hz_number: credentials.ClubNumber
+                    type: "free",
+                    FancierFirstName: credentials.FancierFirstname,
+                    FancierSecondName: credentials.FancierLastname,
+                    Street: credentials.Street,
+                    ZIP: credentials.Zipcode,
+                    City: credentials.City,
+                    Email: credentials.Email,
+                    ClubName: credentials.ClubName,
+                    ClubNumber: credentials.ClubNumber
                 );
         }
 

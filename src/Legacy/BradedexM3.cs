@@ -122,9 +122,7 @@ namespace Client.Legacy
                                                     // still offered.
                                                     if (updatemn.UnCompressFile(country.Software[iSoft].Firmware[iFile].Name))
                                                     {
-                                                        // The hash must match the index value exactly,
-                                                        // including letter case.
-                                                        if (FileHasher.GetMD5Hash(_s_tmpdir + "\\" + country.Software[iSoft].Firmware[iFile].Name) == country.Software[iSoft].Firmware[iFile].MD5)
+                                                        if (FileHasher.GetMD5Hash(_s_tmpdir + "\\" + country.Software[iSoft].Firmware[iFile].Name) == country.Software[iSoft].Firmware[iFile].MD5.ToUpper())
                                                         {
                                                             // One entry per accepted file, in index order.
                                                             Array.Resize(ref _ao_firmware, _ao_firmware.Length + 1);

@@ -4,9 +4,6 @@ using System.Xml.Serialization;
 using System.Net;
 namespace Client.Legacy
 {
-	//Implementieren des Progress Event, damit von außen auf die Events zugegriffen werden kann. 
-	public delegate void DeploymentProgressHandler(object sender, DeploymentClientEventArgs e);
-
 	class DeploymentClient
 	{
 		//dieser enum wird beim aufruf einer funktion, die eine rückgabe vom typ returnvalues hat entgegen genommen.

@@ -1,9 +1,9 @@
 using System;
+using System.IO;
+using System.Net;
 
 namespace Client.Legacy
 {
-	// Implement our progress event
-	public delegate void DownloadProgressHandler(object sender, DownloadEventArgs e);
 	public class DownloadEventArgs : EventArgs 
 	{
 		
@@ -68,6 +68,45 @@ namespace Client.Legacy
 			get
 			{
 				return downloadState;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Lädt eine Datei per WebRequest herunter und meldet den Fortschritt über ProgressChanged.
+	/// Eine WebException wird an den Aufrufer weitergereicht.
+	/// </summary>
+	public class FileDownloader
+	{
+		public event DownloadProgressHandler ProgressChanged;
+
+		public void Download(string url, string targetPath)
+		{
+			// Zielordner anlegen, falls er fehlt
+			string directory = Path.GetDirectoryName(targetPath);
+			if(!Directory.Exists(directory))
+			{
+				Directory.CreateDirectory(directory);
+			}
+
+			WebRequest request = WebRequest.Create(url);
+			using(WebResponse response = request.GetResponse())
+			using(Stream readStream = response.GetResponseStream())
+			using(FileStream fileStream = new FileStream(targetPath, FileMode.Create))
+			{
+				long totalFileSize = response.ContentLength;
+				long currentFileSize = 0;
+				byte[] buffer = new byte[4096];
+				int read;
+				while((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
+				{
+					fileStream.Write(buffer, 0, read);
+					currentFileSize += read;
+					if(ProgressChanged != null)
+					{
+						ProgressChanged(this, new DownloadEventArgs(totalFileSize, currentFileSize));
+					}
+				}
 			}
 		}
 	}

@@ -41,7 +41,7 @@ namespace Client.Legacy
 		/// <summary>
 		/// Adresse des Loggings Servers wird gesetzt.
 		/// </summary>
-		private string _s_interface_address = "https://release.updates.example/interface.php";	
+		private string _s_interface_address = Properties.Settings.Default.LoggingServer;	
 		public HttpLogging(string username,string password)
 		{
 			_s_password = password;

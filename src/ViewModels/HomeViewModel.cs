@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using BRADEDEX.Communication.BradedexUsb;
 using Client.Business;
 using Client.Properties;
 

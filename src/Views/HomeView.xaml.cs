@@ -1,4 +1,3 @@
-using BRADEDEX.Communication.BradedexUsb;
 using Client.Properties;
 using System.Windows;
 using System.Windows.Controls;
