@@ -22,6 +22,11 @@ namespace Client.Tests
             Directory.CreateDirectory(Path.Combine(_server.Root, "bradedex_m2", "1.0"));
             File.WriteAllBytes(Path.Combine(_server.Root, "bradedex_m2", "1.0", "BRADEDEX_M2.zip"), Package);
             File.Delete(Path.Combine(_fileRoot, "BRADEDEX_M2.zip"));
+            // The download folder is made by the download itself.
+            if (Directory.Exists(Path.Combine(_fileRoot, "tmp")))
+            {
+                Directory.Delete(Path.Combine(_fileRoot, "tmp"), true);
+            }
         }
 
         public void Dispose()
