@@ -4,6 +4,7 @@ using Client.Properties;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -38,6 +39,7 @@ namespace Client.ViewModels
         void DeloymentClientUpdate(object sender, DoWorkEventArgs e)
         {
             UpdateCounter = 0;
+            var updateClients = new List<DeploymentClient>();
             for (int i = 0; i < Deployments.Count; i++)
             {
                 // The client name uses the lower-case product name, the firmware folder the
@@ -76,14 +78,18 @@ namespace Client.ViewModels
                     case DeploymentClient.returnvalues.UPDATE_AVAILABLE:
                         StatusInformation = "Synchronizing with www.vendor.example";
                         UpdateCounter++;
-                        // Subscribed before UpdateAsync so a quick completion is not missed; the
-                        // handler fires Next when the last update ends.
-                        depClient.UpdateComplete += DeloymentClientUpdateComplete;
-                        depClient.UpdateAsync(false);
+                        updateClients.Add(depClient);
                         break;
                     default:
                         break;
                 }
+            }
+            foreach (var depClient in updateClients)
+            {
+                // Subscribed before UpdateAsync so a quick completion is not missed; the
+                // handler fires Next when the last update ends.
+                depClient.UpdateComplete += DeloymentClientUpdateComplete;
+                depClient.UpdateAsync(false);
             }
         }
 
@@ -91,8 +97,7 @@ namespace Client.ViewModels
         {
             // Example: two products update; the first completion leaves 1 and waits, the second
             // reaches 0 and fires Next.
-            UpdateCounter--;
-            if (UpdateCounter == 0)
+            if (Interlocked.Decrement(ref UpdateCounter) == 0)
             {
                 //continue with program
                 StatusInformation = "Synchronizing with www.vendor.example finished";
