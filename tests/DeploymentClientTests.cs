@@ -62,14 +62,23 @@ namespace Client.Tests
             Assert.Contains("progress 100", events);
             Assert.Equal("complete", events[events.Count - 1]);
             Assert.Equal(DeploymentClient.returnvalues.NO_UPDATE_AVAILABLE, client.Check_Updates());
+
+            // A self-update installs a file that is not there yet as well.
+            File.Delete(Path.Combine(_fileRoot, "BRADEDEX_M2.zip"));
+            client.Update(true);
+            Assert.Equal(Package, File.ReadAllBytes(Path.Combine(_fileRoot, "BRADEDEX_M2.zip")));
         }
 
         [Fact]
-        public void AServerWithoutDeploymentXmlGivesFileNotFound()
+        public void AServerWithoutDeploymentXmlGivesFileNotFoundAndEndsTheUpdate()
         {
             DeploymentClient client = new DeploymentClient("bradedex_m2", _server.Url + "/missing", Helper.GetProductDir(), _fileRoot);
+            ManualResetEvent complete = new ManualResetEvent(false);
+            client.UpdateComplete += (sender, e) => complete.Set();
 
             Assert.Equal(DeploymentClient.returnvalues.FILE_NOT_FOUND, client.Check_Updates());
+            client.UpdateAsync(false);
+            Assert.True(complete.WaitOne(10000));
         }
 
         [Fact]

@@ -12,7 +12,8 @@ namespace Client.Tests
     public class DeviceTests : IDisposable
     {
         private readonly TestServer _logServer = new TestServer();
-        private readonly StandInClock _clock = StandInClock.Attach(7, @"USB\" + Settings.Default.PNPDeviceID + @"\5&1A2B3C", Identity());
+        private static readonly string PnpDeviceId = @"USB\" + Settings.Default.PNPDeviceID + @"\5&1A2B3C";
+        private readonly StandInClock _clock = StandInClock.Attach(7, PnpDeviceId, Identity());
 
         public DeviceTests()
         {
@@ -23,6 +24,7 @@ namespace Client.Tests
         public void Dispose()
         {
             StandInClock.Detach(7);
+            StandInClock.Detach(8);
             _logServer.Dispose();
         }
 
@@ -73,15 +75,27 @@ namespace Client.Tests
             string firmwarePath = Path.Combine(_logServer.Root, "firmware.bin");
             File.WriteAllBytes(firmwarePath, firmware);
             Device device = new Device { Port = "COM7", FirmwarePath = firmwarePath, FirmwareComment = "3.2" };
+            device.Credentials.ClubName = "Wings & Co";
             device.GetDeviceInfo();
+            device.PropertyChanged += (sender, e) =>
+            {
+                // The clock comes back from its factory reset at another port.
+                if (e.PropertyName == "Found" && !device.Found && _clock.Resets.Count > 0)
+                {
+                    StandInClock.Detach(7);
+                    StandInClock.Attach(8, PnpDeviceId, Identity());
+                }
+            };
 
             device.FlashDevice(true);
 
             Assert.Equal(firmware, _clock.Image);
             Assert.Equal(new byte[] { (byte)DeviceResetType.DefaultFactoryReset }, _clock.Resets);
+            Assert.Equal("COM8", device.Port);
             Assert.Equal("123456", device.DeviceInfoAfter.Serialnumber);
             Assert.Equal(new[] { "start", "finished" }, _logServer.Posts.Select(post => post.Split('&').Single(field => field.StartsWith("act=")).Substring(4)));
-            Assert.All(_logServer.Posts, post => Assert.Contains("&snr=123456&ofw=3.1 .7&nfw=3.2&hwv=2.1&cnt=DE", post));
+            Assert.All(_logServer.Posts, post => Assert.Contains("&snr=123456&ofw=3.1+.7&nfw=3.2&hwv=2.1&cnt=DE", post));
+            Assert.All(_logServer.Posts, post => Assert.Contains("&club=Wings+%26+Co&", post));
         }
 
         [Fact]

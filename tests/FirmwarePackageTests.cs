@@ -77,7 +77,7 @@ namespace Client.Tests
             Assert.Equal("3.2", firmware.Comment);
             Assert.True(firmware.FactoryReset);
             Assert.Equal(3.0, firmware.FactoryResetMinimumVersion);
-            Assert.Equal(3.1, firmware.FactoryResetMaximumVersion);
+            Assert.Equal(3.01, firmware.FactoryResetMaximumVersion);
         }
 
         [Fact]
@@ -147,6 +147,7 @@ namespace Client.Tests
             DeviceInfo info = new DeviceInfo(DeviceTests.Identity(test: 'B', configuration: 0x0102));
             Assert.Equal("2.1", info.HardwareVersion);
             Assert.Equal("3.1B.258", info.VersionComplete);
+            Assert.True(new DeviceInfo(DeviceTests.Identity(major: 1, minor: 10)).VersionForFirmwareCompare > Firmware.String2Double("1.9"));
         }
     }
 }

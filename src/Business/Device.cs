@@ -466,9 +466,16 @@ namespace Client.Business
         {
             Logger.UpdateStart(DeviceInfoBefore, FirmwareComment, Credentials);
 
-            FirmwareUpdateInitialize();
-            FirmwareUpdateSendData();
-            FirmwareUpdateStart();
+            try
+            {
+                FirmwareUpdateInitialize();
+                FirmwareUpdateSendData();
+                FirmwareUpdateStart();
+            }
+            finally
+            {
+                Close();
+            }
 
             // The clock drops off the bus to reboot, so the old port is forgotten and searched for
             // again.
@@ -479,8 +486,13 @@ namespace Client.Business
 
             if (resetAfterFlash)
             {
-                ResetDevice(DeviceResetType.DefaultFactoryReset);
+                if (!ResetDevice(DeviceResetType.DefaultFactoryReset))
+                {
+                    throw new Exception("Error: Device Reset");
+                }
 
+                // The clock reboots after the reset as well.
+                Found = false;
                 FindDevice();
                 GetDeviceInfo(false);
             }

@@ -64,9 +64,11 @@ namespace Client.Legacy
 			}
 
 			XmlSerializer xs = new XmlSerializer(typeof(DeploymentInfo));
-			TextReader tr = new StreamReader(_s_FileRootDirectory + "\\tmp\\deployment.xml");
-			DeploymentInfo di = (DeploymentInfo) xs.Deserialize(tr);
-			tr.Close();
+			DeploymentInfo di;
+			using(TextReader tr = new StreamReader(_s_FileRootDirectory + "\\tmp\\deployment.xml"))
+			{
+				di = (DeploymentInfo) xs.Deserialize(tr);
+			}
 			_di_RequiredFiles = di;
 			File.Delete(this._s_FileRootDirectory + "\\tmp\\deployment.xml");
 			return di;
@@ -180,7 +182,19 @@ namespace Client.Legacy
 		private void WaitCallbackMethod(object data)
 		{
 			bool b_self_update = Convert.ToBoolean(data);
-			Update(b_self_update);
+			try
+			{
+				Update(b_self_update);
+			}
+			catch(Exception e)
+			{
+				// Ein Fehler darf den Thread-Pool-Thread nicht beenden; das Update ist trotzdem zu Ende.
+				Console.WriteLine("Could not update -> " + e.Message);
+				if(UpdateComplete != null)
+				{
+					UpdateComplete(this,new EventArgs());
+				}
+			}
 		}
 	
 
@@ -223,9 +237,9 @@ namespace Client.Legacy
 							files[files.Length-1] = rf.s_name;
 							totalSize += Convert.ToInt64(rf.s_size);
 							//creating new directory, if needed
-							if(!Directory.Exists(_s_FileRootDirectory + rf.s_location))
+							if(!Directory.Exists(path + rf.s_location))
 							{
-								Directory.CreateDirectory(_s_FileRootDirectory+rf.s_location);
+								Directory.CreateDirectory(path+rf.s_location);
 							}
 						}
 					}
@@ -263,7 +277,6 @@ namespace Client.Legacy
 								{
 									File.Delete(path+"\\tmp\\"+rf.s_name);
 								}
-								fd.ProgressChanged  += new DownloadProgressHandler(fd_ProgressChanged);
 								fd.Download(_s_ReleaseServer + "/" + _s_Productname + "/" + rf.s_version + "/" + rf.s_name,path+"\\tmp\\"+rf.s_name);
 								if(!b_self_update)
 								{
@@ -273,7 +286,10 @@ namespace Client.Legacy
 								else
 								{
 									File.Delete(path+rf.s_location+rf.s_name+"_");
-									File.Move(path+rf.s_location+rf.s_name,path+rf.s_location+rf.s_name+"_");
+									if(File.Exists(path+rf.s_location+rf.s_name))
+									{
+										File.Move(path+rf.s_location+rf.s_name,path+rf.s_location+rf.s_name+"_");
+									}
 									File.Move(path+"\\tmp\\"+rf.s_name,path+rf.s_location+rf.s_name);
 								}
 							}

@@ -45,7 +45,6 @@ namespace Client.Legacy
 			{
 				fStream=GetFileStream(pathName);
 				byte[] hashValue = sha1Hasher.ComputeHash(fStream);
-				fStream.Close();
 
 				// Return a string representation of the SHA1 hash value.
 				sep = BitConverter.ToString(hashValue).Replace("-", "");
@@ -54,6 +53,13 @@ namespace Client.Legacy
 			{
 				Console.WriteLine(e.Message);
 				throw new Exception(String.Format("File {0} not found!", pathName));
+			}
+			finally
+			{
+				if(fStream != null)
+				{
+					fStream.Close();
+				}
 			}
 			return sep;
 
@@ -71,7 +77,6 @@ namespace Client.Legacy
 			{
 				fStream=GetFileStream(pathName);
 				byte[] hashValue = sha1Hasher.ComputeHash(fStream);
-				fStream.Close();
 
 				// Return a string representation of the MD5 hash value
 				// Uses the BitConverter (creating a hexadecimal string) and then
@@ -82,6 +87,13 @@ namespace Client.Legacy
 			{
 				Console.WriteLine(e.Message);
 				throw new Exception(String.Format("File {0} not found!", pathName));
+			}
+			finally
+			{
+				if(fStream != null)
+				{
+					fStream.Close();
+				}
 			}
 			return sep;
 

@@ -27,7 +27,8 @@ namespace Client.Legacy
 					int major = int.Parse(matchFirmwareVersion.Groups[1].Value);
 					minor = int.Parse(matchFirmwareVersion.Groups[2].Value);
 
-					return major + (minor / Math.Pow(10, matchFirmwareVersion.Groups[2].Value.Length));
+					// The minor counts in hundredths, so 1.10 lies above 1.9.
+					return major + (minor / 100.0);
 				}
 				else
 					throw new ArgumentException("Argument is not in the right format.", "version");

@@ -65,23 +65,23 @@ namespace Client.Legacy
 		}
 		public bool send_start_log(string client, string product, string serialnumer, string old_firmware, string new_firmware, string hardwareversion, string country, string type, string FancierFirstName, string FancierSecondName, string Street, string ZIP, string City, string Email, string ClubName, string ClubNumber)
 		{
-			string poststring = "usr="+_s_username+"&pwd="+_s_password+"&act=start"+
-				"&cli="+client+
-				"&pro="+product+
-				"&snr="+serialnumer+
-				"&ofw="+old_firmware+
-				"&nfw="+new_firmware+
-				"&hwv="+hardwareversion+
-				"&cnt="+country+
-				"&typ="+type+
-				"&fname="+FancierFirstName+
-				"&club="+ClubName+
-				"&sname="+FancierSecondName+
-				"&street="+Street+
-				"&zip="+ZIP+
-				"&city="+City+
-				"&email="+Email+
-				"&clubnr="+ClubNumber;
+			string poststring = "usr="+WebUtility.UrlEncode(_s_username)+"&pwd="+WebUtility.UrlEncode(_s_password)+"&act=start"+
+				"&cli="+WebUtility.UrlEncode(client)+
+				"&pro="+WebUtility.UrlEncode(product)+
+				"&snr="+WebUtility.UrlEncode(serialnumer)+
+				"&ofw="+WebUtility.UrlEncode(old_firmware)+
+				"&nfw="+WebUtility.UrlEncode(new_firmware)+
+				"&hwv="+WebUtility.UrlEncode(hardwareversion)+
+				"&cnt="+WebUtility.UrlEncode(country)+
+				"&typ="+WebUtility.UrlEncode(type)+
+				"&fname="+WebUtility.UrlEncode(FancierFirstName)+
+				"&club="+WebUtility.UrlEncode(ClubName)+
+				"&sname="+WebUtility.UrlEncode(FancierSecondName)+
+				"&street="+WebUtility.UrlEncode(Street)+
+				"&zip="+WebUtility.UrlEncode(ZIP)+
+				"&city="+WebUtility.UrlEncode(City)+
+				"&email="+WebUtility.UrlEncode(Email)+
+				"&clubnr="+WebUtility.UrlEncode(ClubNumber);
 
 			try
 			{
@@ -103,23 +103,23 @@ namespace Client.Legacy
 
 		public bool send_finished_log(string client, string product, string serialnumer, string old_firmware, string new_firmware, string hardwareversion, string country, string type, string FancierFirstName, string FancierSecondName, string Street, string ZIP, string City, string Email, string ClubName, string ClubNumber)
 		{
-			string poststring = "usr="+_s_username+"&pwd="+_s_password+"&act=finished"+
-				"&cli="+client+
-				"&pro="+product+
-				"&snr="+serialnumer+
-				"&ofw="+old_firmware+
-				"&nfw="+new_firmware+
-				"&hwv="+hardwareversion+
-				"&cnt="+country+
-				"&typ="+type+
-				"&fname="+FancierFirstName+
-				"&club="+ClubName+
-				"&sname="+FancierSecondName+
-				"&street="+Street+
-				"&zip="+ZIP+
-				"&city="+City+
-				"&email="+Email+
-				"&clubnr="+ClubNumber;
+			string poststring = "usr="+WebUtility.UrlEncode(_s_username)+"&pwd="+WebUtility.UrlEncode(_s_password)+"&act=finished"+
+				"&cli="+WebUtility.UrlEncode(client)+
+				"&pro="+WebUtility.UrlEncode(product)+
+				"&snr="+WebUtility.UrlEncode(serialnumer)+
+				"&ofw="+WebUtility.UrlEncode(old_firmware)+
+				"&nfw="+WebUtility.UrlEncode(new_firmware)+
+				"&hwv="+WebUtility.UrlEncode(hardwareversion)+
+				"&cnt="+WebUtility.UrlEncode(country)+
+				"&typ="+WebUtility.UrlEncode(type)+
+				"&fname="+WebUtility.UrlEncode(FancierFirstName)+
+				"&club="+WebUtility.UrlEncode(ClubName)+
+				"&sname="+WebUtility.UrlEncode(FancierSecondName)+
+				"&street="+WebUtility.UrlEncode(Street)+
+				"&zip="+WebUtility.UrlEncode(ZIP)+
+				"&city="+WebUtility.UrlEncode(City)+
+				"&email="+WebUtility.UrlEncode(Email)+
+				"&clubnr="+WebUtility.UrlEncode(ClubNumber);
 
 			try
 			{
@@ -144,7 +144,7 @@ namespace Client.Legacy
 		{
 			try
 			{
-				string poststring = "usr="+username+"&pwd="+password+"&act=test";
+				string poststring = "usr="+WebUtility.UrlEncode(username)+"&pwd="+WebUtility.UrlEncode(password)+"&act=test";
 				if (_post_data(_s_interface_address,poststring)=="test=true")
 				{
 					return true;
