@@ -232,11 +232,11 @@ namespace Client.Business
 
             if (commanderCOM.SendCommand(command))
             {
-                Command receiedCommand = commanderCOM.ReceiveCommand();
+                Command receivedCommand = commanderCOM.ReceiveCommand();
 
                 // The clock answers with a status byte, and 0x00 in the first data byte means
                 // accepted.
-                if (receiedCommand == null || receiedCommand.CommandData[0] != 0x00)
+                if (receivedCommand == null || receivedCommand.CommandData[0] != 0x00)
                 {
                     throw new Exception("Error: Firmware Update Initialize");
                 }
@@ -289,9 +289,9 @@ namespace Client.Business
 
                     if (commanderCOM.SendCommand(command))
                     {
-                        Command receiedCommand = commanderCOM.ReceiveCommand();
+                        Command receivedCommand = commanderCOM.ReceiveCommand();
 
-                        if (receiedCommand != null && receiedCommand.CommandData[0] == 0x00)
+                        if (receivedCommand != null && receivedCommand.CommandData[0] == 0x00)
                         {
                             success = true;
 
@@ -343,9 +343,9 @@ namespace Client.Business
 
             if (commanderCOM.SendCommand(command))
             {
-                Command receiedCommand = commanderCOM.ReceiveCommand();
+                Command receivedCommand = commanderCOM.ReceiveCommand();
 
-                if (receiedCommand == null || receiedCommand.CommandData[0] != 0x00)
+                if (receivedCommand == null || receivedCommand.CommandData[0] != 0x00)
                 {
                     throw new Exception("Error: Firmware Update Start");
                 }
@@ -414,9 +414,9 @@ namespace Client.Business
 
                     if (commanderCOM.SendCommand(command))
                     {
-                        Command receiedCommand = commanderCOM.ReceiveCommand();
+                        Command receivedCommand = commanderCOM.ReceiveCommand();
 
-                        if (receiedCommand == null || receiedCommand.CommandData[0] != 0x00)
+                        if (receivedCommand == null || receivedCommand.CommandData[0] != 0x00)
                         {
                             throw new Exception("Error: Get Device Information");
                         }
@@ -424,11 +424,11 @@ namespace Client.Business
                         {
                             if (deviceInfoBefore)
                             {
-                                DeviceInfoBefore = new DeviceInfo(receiedCommand.CommandData);
+                                DeviceInfoBefore = new DeviceInfo(receivedCommand.CommandData);
                             }
                             else
                             {
-                                DeviceInfoAfter = new DeviceInfo(receiedCommand.CommandData);
+                                DeviceInfoAfter = new DeviceInfo(receivedCommand.CommandData);
                             }
                             // Setting retries to -1 ends the loop after a success.
                             retries = -1;
@@ -509,10 +509,10 @@ namespace Client.Business
         /// </summary>
         public Boolean ResetDevice(DeviceResetType deviceResetType)
         {
-            Int32 retrys = 10;
+            Int32 retries = 10;
             Boolean response = false;
 
-            while (retrys-- > 0)
+            while (retries-- > 0)
             {
                 try
                 {
@@ -535,14 +535,14 @@ namespace Client.Business
 
                     if (commanderCOM.SendCommand(command))
                     {
-                        Command receiedCommand = commanderCOM.ReceiveCommand();
+                        Command receivedCommand = commanderCOM.ReceiveCommand();
 
-                        if (receiedCommand != null && receiedCommand.CommandData[0] == 0x00)
+                        if (receivedCommand != null && receivedCommand.CommandData[0] == 0x00)
                         {
                             response = true;
                             // Zeroing the counter stops the loop, since the decrement test then
                             // fails.
-                            retrys = 0;
+                            retries = 0;
                         }
                     }
                 }

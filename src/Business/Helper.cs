@@ -11,14 +11,14 @@ namespace Client.Business
     /// </summary>
     public static class Helper
     {
-        public static String GetManufactorDir()
+        public static String GetManufacturerDir()
         {
-            String manufactorPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BRADEDEX");
-            if (!Directory.Exists(manufactorPath))
+            String manufacturerPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BRADEDEX");
+            if (!Directory.Exists(manufacturerPath))
             {
-                Directory.CreateDirectory(manufactorPath);
+                Directory.CreateDirectory(manufacturerPath);
             }
-            return manufactorPath;
+            return manufacturerPath;
         }
 
         public static String GetProductDir()

@@ -44,7 +44,7 @@ namespace Client.Business
             httpLogging.send_start_log(
                     client: "BRADEDEX M3 Download " + Client.Business.Helper.GetAppVersion(),
                     product: GetProductNameBySerialnumber(deviceInfoBefore.Serialnumber, deviceInfoBefore),
-                    serialnumer: deviceInfoBefore.Serialnumber,
+                    serialnumber: deviceInfoBefore.Serialnumber,
                     old_firmware: deviceInfoBefore.VersionComplete,
                     new_firmware: newFirmwareVersion,
                     hardwareversion: deviceInfoBefore.HardwareVersion,
@@ -71,7 +71,7 @@ namespace Client.Business
             httpLogging.send_finished_log(
                     client: "BRADEDEX M3 Download " + Client.Business.Helper.GetAppVersion(),
                     product: GetProductNameBySerialnumber(deviceInfoBefore.Serialnumber, deviceInfoBefore),
-                    serialnumer: deviceInfoBefore.Serialnumber,
+                    serialnumber: deviceInfoBefore.Serialnumber,
                     old_firmware: deviceInfoBefore.VersionComplete,
                     new_firmware: newFirmwareVersion,
                     hardwareversion: deviceInfoBefore.HardwareVersion,
@@ -97,10 +97,10 @@ namespace Client.Business
             String directory = Helper.GetLogDir();
             // There is one file per day, named by date. Windows also accepts '/' as a path
             // separator.
-            char pathSeparater = '/';
+            char pathSeparator = '/';
 
             // Write log 
-            using (StreamWriter streamWriter = new StreamWriter(directory + pathSeparater + DateTime.Now.ToString("yyyy-MM-dd") + Properties.Settings.Default.LogFileExtension, true))
+            using (StreamWriter streamWriter = new StreamWriter(directory + pathSeparator + DateTime.Now.ToString("yyyy-MM-dd") + Properties.Settings.Default.LogFileExtension, true))
             {
                 streamWriter.WriteLine("{0} | {1} | {2}", DateTime.Now, logType, text);
             }

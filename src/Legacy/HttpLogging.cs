@@ -63,12 +63,12 @@ namespace Client.Legacy
 		{
 			return _login(this._s_username, this._s_password);
 		}
-		public bool send_start_log(string client, string product, string serialnumer, string old_firmware, string new_firmware, string hardwareversion, string country, string type, string FancierFirstName, string FancierSecondName, string Street, string ZIP, string City, string Email, string ClubName, string ClubNumber)
+		public bool send_start_log(string client, string product, string serialnumber, string old_firmware, string new_firmware, string hardwareversion, string country, string type, string FancierFirstName, string FancierSecondName, string Street, string ZIP, string City, string Email, string ClubName, string ClubNumber)
 		{
 			string poststring = "usr="+WebUtility.UrlEncode(_s_username)+"&pwd="+WebUtility.UrlEncode(_s_password)+"&act=start"+
 				"&cli="+WebUtility.UrlEncode(client)+
 				"&pro="+WebUtility.UrlEncode(product)+
-				"&snr="+WebUtility.UrlEncode(serialnumer)+
+				"&snr="+WebUtility.UrlEncode(serialnumber)+
 				"&ofw="+WebUtility.UrlEncode(old_firmware)+
 				"&nfw="+WebUtility.UrlEncode(new_firmware)+
 				"&hwv="+WebUtility.UrlEncode(hardwareversion)+
@@ -101,12 +101,12 @@ namespace Client.Legacy
 
 		}
 
-		public bool send_finished_log(string client, string product, string serialnumer, string old_firmware, string new_firmware, string hardwareversion, string country, string type, string FancierFirstName, string FancierSecondName, string Street, string ZIP, string City, string Email, string ClubName, string ClubNumber)
+		public bool send_finished_log(string client, string product, string serialnumber, string old_firmware, string new_firmware, string hardwareversion, string country, string type, string FancierFirstName, string FancierSecondName, string Street, string ZIP, string City, string Email, string ClubName, string ClubNumber)
 		{
 			string poststring = "usr="+WebUtility.UrlEncode(_s_username)+"&pwd="+WebUtility.UrlEncode(_s_password)+"&act=finished"+
 				"&cli="+WebUtility.UrlEncode(client)+
 				"&pro="+WebUtility.UrlEncode(product)+
-				"&snr="+WebUtility.UrlEncode(serialnumer)+
+				"&snr="+WebUtility.UrlEncode(serialnumber)+
 				"&ofw="+WebUtility.UrlEncode(old_firmware)+
 				"&nfw="+WebUtility.UrlEncode(new_firmware)+
 				"&hwv="+WebUtility.UrlEncode(hardwareversion)+

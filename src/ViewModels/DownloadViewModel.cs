@@ -32,11 +32,11 @@ namespace Client.ViewModels
         public void Start()
         {
             var backgroundWorker = new BackgroundWorker();
-            backgroundWorker.DoWork += DeloymentClientUpdate;
+            backgroundWorker.DoWork += DeploymentClientUpdate;
             backgroundWorker.RunWorkerAsync();
         }
 
-        void DeloymentClientUpdate(object sender, DoWorkEventArgs e)
+        void DeploymentClientUpdate(object sender, DoWorkEventArgs e)
         {
             UpdateCounter = 0;
             var updateClients = new List<DeploymentClient>();
@@ -88,12 +88,12 @@ namespace Client.ViewModels
             {
                 // Subscribed before UpdateAsync so a quick completion is not missed; the
                 // handler fires Next when the last update ends.
-                depClient.UpdateComplete += DeloymentClientUpdateComplete;
+                depClient.UpdateComplete += DeploymentClientUpdateComplete;
                 depClient.UpdateAsync(false);
             }
         }
 
-        void DeloymentClientUpdateComplete(object sender, EventArgs e)
+        void DeploymentClientUpdateComplete(object sender, EventArgs e)
         {
             // Example: two products update; the first completion leaves 1 and waits, the second
             // reaches 0 and fires Next.
