@@ -26,13 +26,13 @@ namespace Client.Legacy
             // Cleared per call, so results never accumulate and DeleteTemporaryFiles covers only
             // the latest call's files.
             _ao_firmware = new Firmware[0];
-            Zipper updatemn = new Zipper(Device.FirmwarePackagePath, _s_tmpdir);
+            Zipper zipper = new Zipper(Device.FirmwarePackagePath, _s_tmpdir);
 
             try
             {
                 // Without index.xml, or if it deserializes to null, the empty array is returned
                 // and the caller reports no update.
-                if (updatemn.UnCompressFile("index.xml"))
+                if (zipper.UnCompressFile("index.xml"))
                 {
                     // UpdateInfo einlesen
                     UpdateInfo updateInfo = new UpdateInfo();
@@ -120,7 +120,7 @@ namespace Client.Legacy
                                                     // Files that fail extraction or the hash check are
                                                     // skipped; other files of the same software are
                                                     // still offered.
-                                                    if (updatemn.UnCompressFile(country.Software[iSoft].Firmware[iFile].Name))
+                                                    if (zipper.UnCompressFile(country.Software[iSoft].Firmware[iFile].Name))
                                                     {
                                                         if (FileHasher.GetMD5Hash(_s_tmpdir + "\\" + country.Software[iSoft].Firmware[iFile].Name) == country.Software[iSoft].Firmware[iFile].MD5.ToUpper())
                                                         {
@@ -185,7 +185,7 @@ namespace Client.Legacy
                                                 Console.WriteLine(country.Software[iSoft].Testversion);
                                                 for (int iFile = 0; iFile < country.Software[iSoft].Firmware.Count; iFile++)
                                                 {
-                                                    if (updatemn.UnCompressFile(country.Software[iSoft].Firmware[iFile].Name))
+                                                    if (zipper.UnCompressFile(country.Software[iSoft].Firmware[iFile].Name))
                                                     {
                                                         // Here the index hash is upper-cased before the
                                                         // comparison.

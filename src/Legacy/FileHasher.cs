@@ -35,7 +35,7 @@ namespace Client.Legacy
 		// Calculate the SHA1 hash of the sepecified file.
 		public static string GetSHA1Hash(string pathName)
 		{
-			string sep = "";
+			string hash = "";
 
 			FileStream fStream = null;
 			// Utilise the built in 
@@ -47,7 +47,7 @@ namespace Client.Legacy
 				byte[] hashValue = sha1Hasher.ComputeHash(fStream);
 
 				// Return a string representation of the SHA1 hash value.
-				sep = BitConverter.ToString(hashValue).Replace("-", "");
+				hash = BitConverter.ToString(hashValue).Replace("-", "");
 			}
 			catch (Exception e)
 			{
@@ -61,27 +61,27 @@ namespace Client.Legacy
 					fStream.Close();
 				}
 			}
-			return sep;
+			return hash;
 
 		}
 
 		// Calculate the MD5 hash of the file specified.
 		public static string GetMD5Hash(string pathName)
 		{
-			string sep = "";
+			string hash = "";
 
 			FileStream fStream = null;
-			MD5CryptoServiceProvider sha1Hasher = new MD5CryptoServiceProvider();
+			MD5CryptoServiceProvider md5Hasher = new MD5CryptoServiceProvider();
 
 			try
 			{
 				fStream=GetFileStream(pathName);
-				byte[] hashValue = sha1Hasher.ComputeHash(fStream);
+				byte[] hashValue = md5Hasher.ComputeHash(fStream);
 
 				// Return a string representation of the MD5 hash value
 				// Uses the BitConverter (creating a hexadecimal string) and then
 				// removes the minus/dashes (-) that seperate it.
-				sep = BitConverter.ToString(hashValue).Replace("-", "");
+				hash = BitConverter.ToString(hashValue).Replace("-", "");
 			}
 			catch (Exception e)
 			{
@@ -95,7 +95,7 @@ namespace Client.Legacy
 					fStream.Close();
 				}
 			}
-			return sep;
+			return hash;
 
 		}
 	}
