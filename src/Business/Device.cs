@@ -298,7 +298,7 @@ namespace Client.Business
                             // Progress counts the blocks already acknowledged before this one. A
                             // 1280-byte image reports 0, 10, 20, and so on up to 90. Progress only
                             // ever grows, because smaller values are skipped.
-                            Int32 percentage = Convert.ToInt32(Math.Round((128.0 / FirmwareData.Length * address * 100.0)));
+                            Int32 percentage = Convert.ToInt32(Math.Round(128.0 / FirmwareData.Length * address * 100.0));
                             if (percentage <= FirmwareFlashingProgress)
                                 break;
 

@@ -35,8 +35,7 @@ namespace Client.Legacy
                 if (zipper.UnCompressFile("index.xml"))
                 {
                     // UpdateInfo einlesen
-                    UpdateInfo updateInfo = new UpdateInfo();
-                    updateInfo = UpdateInfo.DeSerialize(_s_tmpdir + "\\index.xml");
+                    UpdateInfo updateInfo = UpdateInfo.DeSerialize(_s_tmpdir + "\\index.xml");
 
                     if (updateInfo != null)
                     {

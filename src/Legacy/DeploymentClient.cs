@@ -80,7 +80,7 @@ namespace Client.Legacy
 			try
 			{
 				// Calculates the MD5 Hash giving an unique id for this file to which we can compare remotely.
-				string s_Client_Hash = FileHasher.GetMD5Hash(s_FileName).ToString().ToUpper();
+				string s_Client_Hash = FileHasher.GetMD5Hash(s_FileName).ToUpper();
 				Console.WriteLine("Md5 of "  + s_FileName + " is: " + s_Client_Hash);
 				if(s_Client_Hash == s_Md5.ToUpper())
 				{
@@ -349,7 +349,7 @@ namespace Client.Legacy
 			if(DownloadStateChanged != null)
 			{
 				//Schicke das Argument weiter, wenn Änderung mitgeteilt wird.
-				double d = (Convert.ToDouble((e.CurrentFileSize) / Convert.ToDouble((e.TotalFileSize)))*100);
+				double d = Convert.ToDouble(e.CurrentFileSize) / Convert.ToDouble(e.TotalFileSize) * 100;
 				DownloadStateChanged(this, new DeploymentClientEventArgs((int)d));
 			}
 		}

@@ -39,9 +39,8 @@ namespace Client.Legacy
 				{
 					return;
 				}
-				RequiredFiles[] rf = (RequiredFiles[]) value;
 				listData.Clear();
-				foreach(RequiredFiles RequiredFile in rf)
+				foreach(RequiredFiles RequiredFile in value)
 				{
 					listData.Add(RequiredFile);
 				}

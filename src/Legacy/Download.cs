@@ -44,7 +44,7 @@ namespace Client.Legacy
 		{
 			this.totalFileSize = totalFileSize;
 			this.currentFileSize = currentFileSize;
-			this.percentDone = (int)(((double)currentFileSize / (double)totalFileSize) * 100);
+			this.percentDone = (int)((double)currentFileSize / totalFileSize * 100);
 
 		}
 		public DownloadEventArgs(string state)

@@ -94,7 +94,7 @@ namespace Client.Legacy
 					return false;
 				}
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
 				return false;
 			}
@@ -132,7 +132,7 @@ namespace Client.Legacy
 					return false;
 				}
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
 				return false;
 			}
@@ -167,9 +167,8 @@ namespace Client.Legacy
 			
 			
 			// prepare data to send
-			string postData = data;
 			byte[] byteArray = 
-				System.Text.UTF8Encoding.UTF8.GetBytes(postData);
+				System.Text.UTF8Encoding.UTF8.GetBytes(data);
 			
 			// Set the ContentType property of the WebRequest
 			request.ContentType= "application/x-www-form-urlencoded";
